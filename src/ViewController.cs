@@ -4,27 +4,21 @@ using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Mail;
 using System.Net.Security;
 using System.Text;
 using System.Threading;
 using System.Diagnostics;
-using System.Resources;
 using System.Security.Cryptography.X509Certificates;
 using System.Timers;
 using AppKit;
 using Foundation;
 using ExportAs;
-using Aspose.Email;
 using Aspose.Email.Clients;
 using Aspose.Email.Clients.Exchange;
 using Aspose.Email.Clients.Exchange.WebService;
 using Aspose.Email.Clients.Imap;
-using Aspose.Email.Mapi;
 using Aspose.Email.Storage.Pst;
 using Microsoft.Identity.Client;
-using OLMWizardforMac;
-using Security;
 
 namespace OLMWizardforMac
 {
@@ -262,10 +256,10 @@ namespace OLMWizardforMac
                 Log.WriteLog("\n");
                 Log.WriteLog("Conversion aborted.");
                 // The log file path is fixed under the Desktop and must match where Log writes.
-                Process.Start(Environment.GetFolderPath(Environment.SpecialFolder.Desktop) + "/BelvoTo/OLMWizard/SavingLog.txt");
+                Process.Start(new ProcessStartInfo(Environment.GetFolderPath(Environment.SpecialFolder.Desktop) + "/BelvoTo/OLMWizard/SavingLog.txt") { UseShellExecute = true });
                 if (variables.destination != null)
                 {
-                    Process.Start(variables.destination);
+                    Process.Start(new ProcessStartInfo(variables.destination) { UseShellExecute = true });
                 }
                 // The destination is cleared so a later run does not open the folder from this
                 // one.
@@ -295,10 +289,10 @@ namespace OLMWizardforMac
                 Back.Hidden = false;
                 Log.WriteLog("\n");
                 Log.WriteLog("Conversion completed successfully");
-                Process.Start(Environment.GetFolderPath(Environment.SpecialFolder.Desktop) + "/BelvoTo/OLMWizard/SavingLog.txt");
+                Process.Start(new ProcessStartInfo(Environment.GetFolderPath(Environment.SpecialFolder.Desktop) + "/BelvoTo/OLMWizard/SavingLog.txt") { UseShellExecute = true });
                 if (variables.destination != null)
                 {
-                    Process.Start(variables.destination);
+                    Process.Start(new ProcessStartInfo(variables.destination) { UseShellExecute = true });
                 }
                 variables.destination = null;
             }
@@ -1540,7 +1534,7 @@ namespace OLMWizardforMac
         [Action("appPassClick:")]
         private void appPassClick(NSObject sender)
         {
-            Process.Start("https://www.belvoto.com/help/mail-settings.html");
+            Process.Start(new ProcessStartInfo("https://www.belvoto.com/help/mail-settings.html") { UseShellExecute = true });
         }
 
         [Action("BackClick:")]
@@ -1620,7 +1614,7 @@ namespace OLMWizardforMac
         [Action("buyBtn:")]
         private void buyBtn(NSObject sender)
         {
-            Process.Start("https://www.belvoto.com/olm/");
+            Process.Start(new ProcessStartInfo("https://www.belvoto.com/olm/") { UseShellExecute = true });
         }
 
         [Action("embedAttachClick:")]
@@ -1838,7 +1832,7 @@ namespace OLMWizardforMac
         [Action("helpBtn:")]
         private void helpBtn(NSObject sender)
         {
-            Process.Start("https://www.belvoto.com/olm/");
+            Process.Start(new ProcessStartInfo("https://www.belvoto.com/olm/") { UseShellExecute = true });
         }
 
         [Action("NextButtonClick:")]
@@ -2087,13 +2081,13 @@ namespace OLMWizardforMac
         [Action("supportBtn:")]
         private void supportBtn(NSObject sender)
         {
-            Process.Start("https://www.belvoto.com/support/");
+            Process.Start(new ProcessStartInfo("https://www.belvoto.com/support/") { UseShellExecute = true });
         }
 
         [Action("viewReportClick:")]
         private void viewReportClick(NSObject sender)
         {
-            Process.Start(Environment.GetFolderPath(Environment.SpecialFolder.Desktop) + "/BelvoTo/OLMWizard/SavingLog.txt");
+            Process.Start(new ProcessStartInfo(Environment.GetFolderPath(Environment.SpecialFolder.Desktop) + "/BelvoTo/OLMWizard/SavingLog.txt") { UseShellExecute = true });
         }
 
         #endregion
