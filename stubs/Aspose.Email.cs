@@ -4,9 +4,13 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
+using System.Linq;
 using System.Net;
 using Aspose.Email.Clients;
 using Aspose.Email.Clients.Exchange;
+using MailKit;
+using MailKit.Security;
+using Microsoft.Identity.Client;
 using MimeKit;
 
 namespace Aspose.Email
@@ -36,19 +40,65 @@ namespace Aspose.Email.Clients
     }
 }
 
+/// <summary>
+/// Hands on to MailKit. Nothing is sent before the first command; Auto takes TLS from the start on
+/// port 993 and STARTTLS where the server offers it on other ports.
+/// </summary>
 namespace Aspose.Email.Clients.Imap
 {
     public class ImapClient
     {
+        readonly string host;
+        readonly int port;
+        readonly string username;
+        readonly string password;
+        MailKit.Net.Imap.ImapClient client;
+
         public ImapClient(string host, int port, string username, string password)
         {
+            this.host = host;
+            this.port = port;
+            this.username = username;
+            this.password = password;
         }
 
         public int Timeout { get; set; }
         public SecurityOptions SecurityOptions { get; set; }
 
+        MailKit.Net.Imap.ImapClient Connected()
+        {
+            if (client == null || !client.IsAuthenticated)
+            {
+                client?.Dispose();
+                client = new MailKit.Net.Imap.ImapClient { Timeout = Timeout };
+                client.Connect(host, port, SecurityOptions == SecurityOptions.None ? SecureSocketOptions.None
+                    : port == 993 ? SecureSocketOptions.SslOnConnect : SecureSocketOptions.StartTlsWhenAvailable);
+                client.Authenticate(username, password);
+            }
+            return client;
+        }
+
         public void ListFolders()
         {
+            Connected().GetFolders(Connected().PersonalNamespaces[0]);
+        }
+
+        /// <summary>
+        /// Creates the folder and any of its parents that are missing; the path's parts are
+        /// separated by '/'.
+        /// </summary>
+        public void CreateFolder(string path)
+        {
+            IMailFolder folder = Connected().GetFolder(Connected().PersonalNamespaces[0]);
+            foreach (string name in path.Split('/'))
+            {
+                folder = folder.GetSubfolders().FirstOrDefault(f => f.Name == name) ?? folder.Create(name, true);
+            }
+        }
+
+        public void AppendMessage(string path, MimeMessage message)
+        {
+            Connected().GetFolder(path.Replace('/', Connected().PersonalNamespaces[0].DirectorySeparator)).Append(message);
         }
     }
 }
@@ -57,30 +107,70 @@ namespace Aspose.Email.Clients.Exchange
 {
     public class ExchangeFolderInfo
     {
+        public string Uri { get; internal set; }
     }
 
     public class ExchangeMailboxInfo
     {
+        public string RootUri { get; internal set; }
     }
 }
 
+/// <summary>
+/// A plain Exchange stand-in: each account's mailbox is a folder of folders of .eml files under
+/// ~/ExchangeStandIn/ACCOUNT, and a folder's URI is its path. It takes only the tokens that the
+/// sign-in stand-in issued.
+/// </summary>
 namespace Aspose.Email.Clients.Exchange.WebService
 {
     public interface IEWSClient
     {
         ExchangeMailboxInfo GetMailboxInfo();
+        ExchangeFolderInfo CreateFolder(string parentFolderUri, string folderName);
+        string AppendMessage(string folderUri, MimeMessage message);
     }
 
     public static class EWSClient
     {
         public static IEWSClient GetEWSClient(string url, NetworkCredential credential)
         {
-            throw new NotSupportedException();
+            if (!AuthenticationResult.Issued.TryGetValue(credential.Password, out string account))
+            {
+                throw new UnauthorizedAccessException("The remote server returned an error: (401) Unauthorized.");
+            }
+            return new Mailbox(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "ExchangeStandIn", account));
         }
 
         public static IEWSClient GetEWSClient(string url, string username, string password)
         {
-            throw new NotSupportedException();
+            throw new UnauthorizedAccessException("The remote server returned an error: (401) Unauthorized. Basic authentication is not accepted.");
+        }
+
+        class Mailbox : IEWSClient
+        {
+            readonly string root;
+
+            public Mailbox(string root)
+            {
+                this.root = Directory.CreateDirectory(root).FullName;
+            }
+
+            public ExchangeMailboxInfo GetMailboxInfo()
+            {
+                return new ExchangeMailboxInfo { RootUri = root };
+            }
+
+            public ExchangeFolderInfo CreateFolder(string parentFolderUri, string folderName)
+            {
+                return new ExchangeFolderInfo { Uri = Directory.CreateDirectory(Path.Combine(parentFolderUri, folderName)).FullName };
+            }
+
+            public string AppendMessage(string folderUri, MimeMessage message)
+            {
+                string path = Path.Combine(folderUri, (Directory.GetFiles(folderUri, "*.eml").Length + 1).ToString("D6") + ".eml");
+                message.WriteTo(path);
+                return path;
+            }
         }
     }
 }

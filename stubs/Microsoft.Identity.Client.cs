@@ -1,4 +1,8 @@
-// Stand-in for Microsoft's interactive sign-in (MSAL): no browser and no Microsoft service here.
+// Stand-in for Microsoft's interactive sign-in (MSAL): no browser and no Microsoft service here. It
+// signs in this machine's user and issues an access token for that account, which the Exchange
+// stand-in (Aspose.Email.cs) takes.
+using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 
@@ -11,6 +15,8 @@ namespace Microsoft.Identity.Client
 
     public class AuthenticationResult
     {
+        internal static readonly ConcurrentDictionary<string, string> Issued = new ConcurrentDictionary<string, string>();
+
         public string AccessToken { get; set; }
     }
 
@@ -23,7 +29,9 @@ namespace Microsoft.Identity.Client
     {
         public Task<AuthenticationResult> ExecuteAsync()
         {
-            return Task.FromResult(new AuthenticationResult());
+            string token = Guid.NewGuid().ToString("N");
+            AuthenticationResult.Issued[token] = Environment.UserName;
+            return Task.FromResult(new AuthenticationResult { AccessToken = token });
         }
     }
 

@@ -27,7 +27,7 @@ namespace OLMWizard.Tests
         /// Mails (one with an attachment, one with only an HTML body) in Inbox, Inbox/Sub and Sent,
         /// and two contacts and two calendar items.
         /// </summary>
-        static string Archive(Wizard wizard, string name, params string[] inbox)
+        internal static string Archive(Wizard wizard, string name, params string[] inbox)
         {
             string[] mails = { Mail(0, "Hello: world", "Plain body", attachment: Attachment), Mail(1, "Html only", html: "<p>Bold <b>text</b></p>") };
             return wizard.Olm(name, "Accounts/", "Accounts/me@x.com/", Messages, Messages + "Inbox/", Messages + "Inbox/Sub/", Messages + "Sent/",
