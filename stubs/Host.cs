@@ -306,7 +306,7 @@ namespace AppKit
                         {
                             NSTableView table = Usable<NSTableView>(named[0]);
                             Draw(table);
-                            int row = int.Parse(argument);
+                            int row = int.TryParse(argument, out int parsed) ? parsed : throw new UsageException("no row " + argument);
                             Press(row < table.Rows.Count ? table.Rows[row].Cells.OfType<NSButton>().FirstOrDefault() : null, named[0] + " row " + row);
                         }
                         else
@@ -328,13 +328,13 @@ namespace AppKit
                         popUp.Fire();
                         break;
                     case "select":
-                        Usable<NSTableView>(named[0]).SelectedRows = new NSIndexSet(argument.Split(',').Select(nuint.Parse));
+                        Usable<NSTableView>(named[0]).SelectedRows = new NSIndexSet(argument.Split(',').Select(r => nuint.TryParse(r, out nuint row) ? row : throw new UsageException("no row " + r)));
                         break;
                     default:
                         throw new UsageException("unknown command " + words[0]);
                 }
             }
-            catch (Exception e) when (e is UsageException || e is FormatException)
+            catch (UsageException e)
             {
                 Console.WriteLine("error: " + e.Message);
             }
