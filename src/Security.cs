@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 
@@ -17,6 +18,19 @@ namespace OLMWizardforMac
             {
                 aes.Key = SHA256.HashData(Encoding.UTF8.GetBytes(key));
                 return Encoding.UTF8.GetString(aes.DecryptCbc(data.AsSpan(16), data.AsSpan(0, 16)));
+            }
+        }
+
+        /// <summary>
+        /// Makes a line that Decrypt turns back into the text, with a new random IV.
+        /// </summary>
+        public static string Encrypt(string text, string key)
+        {
+            using (Aes aes = Aes.Create())
+            {
+                aes.Key = SHA256.HashData(Encoding.UTF8.GetBytes(key));
+                byte[] cipher = aes.EncryptCbc(Encoding.UTF8.GetBytes(text), aes.IV);
+                return Convert.ToBase64String(aes.IV.Concat(cipher).ToArray());
             }
         }
     }

@@ -16,6 +16,9 @@ namespace OLMWizardforMac
         public static string demoProductName = "OLM Wizard (Demo Version)";
         public static string personalProductName = "OLM Wizard (Personal Version)";
         public static string businessProductName = "OLM Wizard (Business Version)";
+        // The licence server that activates a key; the setting OLMWIZARD_ACTIVATION_URL points it
+        // elsewhere.
+        public static string activationUrl = System.Environment.GetEnvironmentVariable("OLMWIZARD_ACTIVATION_URL") ?? "https://www.belvoto.com/activation/";
         public static string configbasepath;
         public static string configfilepath;
         public static string configfilepathwithname;

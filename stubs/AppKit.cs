@@ -345,6 +345,11 @@ namespace AppKit
         public virtual void PrepareForSegue(NSStoryboardSegue segue, NSObject sender)
         {
         }
+
+        public void DismissViewController(NSViewController viewController)
+        {
+            Host.CloseSheet(viewController);
+        }
     }
 
     /// <summary>

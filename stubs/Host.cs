@@ -271,6 +271,14 @@ namespace AppKit
             opened.Controller.ViewWillAppear();
         }
 
+        internal static void CloseSheet(NSViewController controller)
+        {
+            if (sheet?.Controller == controller)
+            {
+                sheet = null;
+            }
+        }
+
         static void Execute(string line)
         {
             Console.WriteLine("> " + line);

@@ -2,8 +2,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 
 namespace OLMWizard.Tests
 {
@@ -21,11 +19,8 @@ namespace OLMWizard.Tests
         /// </summary>
         static string WithImapServer(Wizard wizard, Func<int, string[]> commands)
         {
-            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
-            free.Start();
-            int port = ((IPEndPoint)free.LocalEndpoint).Port;
-            free.Stop();
-            string script = AppContext.BaseDirectory.Substring(0, AppContext.BaseDirectory.IndexOf("/tests/bin/")) + "/stubs/imap-server.sh";
+            int port = Wizard.FreePort();
+            string script = Wizard.Stub("imap-server.sh");
             string server = Path.Combine(wizard.Home, "imap");
             Process.Start("bash", new[] { script, "start", server, port.ToString(), "me@x.com", "secret" }).WaitForExit();
             try

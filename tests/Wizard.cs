@@ -1,7 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.IO.Compression;
+using System.Net;
+using System.Net.Sockets;
 using System.Text;
 
 namespace OLMWizard.Tests
@@ -25,6 +28,25 @@ namespace OLMWizard.Tests
 
         public string Desktop => Path.Combine(Home, "Desktop");
 
+        /// <summary>
+        /// Environment settings for the program, such as where its servers are.
+        /// </summary>
+        public readonly Dictionary<string, string> Settings = new Dictionary<string, string>();
+
+        public static string Stub(string name)
+        {
+            return AppContext.BaseDirectory.Substring(0, AppContext.BaseDirectory.IndexOf("/tests/bin/")) + "/stubs/" + name;
+        }
+
+        public static int FreePort()
+        {
+            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            int port = ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            return port;
+        }
+
         public string Run(params string[] commands)
         {
             string program = AppContext.BaseDirectory.Replace("/tests/bin/", "/src/bin/") + "OLMWizard.dll";
@@ -37,6 +59,10 @@ namespace OLMWizard.Tests
             start.Environment["HOME"] = Home;
             start.Environment["PATH"] = Path.Combine(Home, "bin") + ":" + Environment.GetEnvironmentVariable("PATH");
             start.Environment.Remove("XDG_CONFIG_HOME");
+            foreach (KeyValuePair<string, string> setting in Settings)
+            {
+                start.Environment[setting.Key] = setting.Value;
+            }
             using Process process = Process.Start(start);
             StringBuilder errors = new StringBuilder();
             process.ErrorDataReceived += (sender, e) => errors.AppendLine(e.Data);
