@@ -4,21 +4,25 @@ using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Mail;
 using System.Net.Security;
 using System.Text;
 using System.Threading;
 using System.Diagnostics;
+using System.Resources;
 using System.Security.Cryptography.X509Certificates;
 using System.Timers;
 using AppKit;
 using Foundation;
 using ExportAs;
+using Aspose.Email;
 using Aspose.Email.Clients;
 using Aspose.Email.Clients.Exchange;
 using Aspose.Email.Clients.Exchange.WebService;
 using Aspose.Email.Clients.Imap;
 using Aspose.Email.Storage.Pst;
 using Microsoft.Identity.Client;
+using OLMWizardforMac;
 
 namespace OLMWizardforMac
 {
