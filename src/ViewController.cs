@@ -219,6 +219,8 @@ namespace OLMWizardforMac
         {
             // An empty root with no user stop means nothing usable was found. The Next button then
             // stays disabled, and stopLoad is reset only on the other path.
+            treeloadTimer.Stop();
+            HideTVCursor();
             if (nodeTreeRoot.Tab2TableList.Count == 0 && variables.stopLoad == false)
             {
                 NSAlert alert = new NSAlert()
@@ -231,8 +233,6 @@ namespace OLMWizardforMac
             }
             else
             {
-                treeloadTimer.Stop();
-                HideTVCursor();
                 Next.Enabled = true;
                 variables.stopLoad = false;
             }
@@ -640,12 +640,11 @@ namespace OLMWizardforMac
                     Exportbgw.RunWorkerCompleted += new RunWorkerCompletedEventHandler(Exportbgw_RunWorkerCompleted);
                     exportTimer.Enabled = true;
                     exportTimer.Interval = 1000;
+                    exportTimer.Elapsed -= exportTimer_Elapsed;
                     exportTimer.Elapsed += new System.Timers.ElapsedEventHandler(exportTimer_Elapsed);
                     exportTimer.Start();
 
-                    // In this path, progress is scaled to the number of checked folders, while the
-                    // file-export path uses the number of archives.
-                    exportProgress.MaxValue = variables.selectedFiles.Count;
+                    exportProgress.MaxValue = variables.selectedPST.Count;
                     if (!Exportbgw.IsBusy)
                     {
                         Exportbgw.RunWorkerAsync();
@@ -813,14 +812,14 @@ namespace OLMWizardforMac
         #region Outlook View
         /// <summary>
         /// Runs on the background worker. It fills nodeTree from the paths the user chose: folders
-        /// are walked as they are, and single ".olm" files are expanded first. Any exception ends
-        /// the whole scan without an error being shown.
+        /// are walked as they are, and single ".olm" files are expanded first. An exception ends
+        /// the scan of that path without an error being shown, and the next path is scanned.
         /// </summary>
         public void getTreeview()
         {
-            try
+            foreach (SelectedPath currPath in DataSource.Paths)
             {
-                foreach (SelectedPath currPath in DataSource.Paths)
+                try
                 {
                     if (currPath.isFolder == true)
                     {
@@ -856,9 +855,9 @@ namespace OLMWizardforMac
                         RefreshTab2();
                     });
                 }
-            }
-            catch
-            {
+                catch
+                {
+                }
             }
         }
         #region outlooktreeview
@@ -960,7 +959,7 @@ namespace OLMWizardforMac
             try
             {
                 string filename = Path.GetFileName(strFilePath);
-                ICSharpCode.SharpZipLib.Zip.ZipInputStream strm = new ICSharpCode.SharpZipLib.Zip.ZipInputStream(File.OpenRead(strFilePath));
+                using ICSharpCode.SharpZipLib.Zip.ZipInputStream strm = new ICSharpCode.SharpZipLib.Zip.ZipInputStream(File.OpenRead(strFilePath));
                 ICSharpCode.SharpZipLib.Zip.ZipEntry entry;
 
                 string destFilePath = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
@@ -1346,7 +1345,7 @@ namespace OLMWizardforMac
                     using (StreamReader sr = new StreamReader(tempPath))
                     {
                         sr.ReadLine();
-                        profile = sr.ReadLine();
+                        profile = sr.ReadLine() ?? string.Empty;
                         profile = profile.Replace("Default=Profiles/", "");
                     }
                 }
@@ -1357,8 +1356,8 @@ namespace OLMWizardforMac
 
                 DirectoryInfo dn = new DirectoryInfo(Tpath);
                 string tempPath2 = string.Empty;
-                // A missing profiles.ini leaves profile empty, and the length check then sends the
-                // search to the folder scan.
+                // A missing or one-line profiles.ini leaves profile empty, and the length check then
+                // sends the search to the folder scan.
                 if (Directory.Exists(Tpath + "/" + profile) && profile.Length > 0)
                 {
                     tempPath2 = Tpath + "/" + profile;
@@ -1882,6 +1881,7 @@ namespace OLMWizardforMac
                 treeload.RunWorkerCompleted += new RunWorkerCompletedEventHandler(treeload_RunWorkerCompleted);
                 // The tree timer gets no interval here, so it ticks at the System.Timers default
                 // of 100 ms.
+                treeloadTimer.Elapsed -= treeloadTimer_Elapsed;
                 treeloadTimer.Elapsed += new System.Timers.ElapsedEventHandler(treeloadTimer_Elapsed);
                 treeloadTimer.Start();
                 // The worker starts only after the data source holds the new root, because the
@@ -1959,7 +1959,7 @@ namespace OLMWizardforMac
             variables.nameType = (int)fileNames.IndexOfSelectedItem;
             // Index 15 of the current culture's date and time formats is used, so the folder name
             // follows the user's locale.
-            string timestamp = DateTime.Now.GetDateTimeFormats()[15];
+            string timestamp = DateTime.Now.GetDateTimeFormats()[15].Replace('/', '-');
 
             // Online targets skip the destination folder and go through the login thread, which
             // starts the export itself once connected.
@@ -2019,6 +2019,7 @@ namespace OLMWizardforMac
                 Exportbgw.DoWork += new DoWorkEventHandler(Exportbgw_DoWork);
                 Exportbgw.RunWorkerCompleted += new RunWorkerCompletedEventHandler(Exportbgw_RunWorkerCompleted);
                 exportTimer.Enabled = true;
+                exportTimer.Elapsed -= exportTimer_Elapsed;
                 exportTimer.Elapsed += new System.Timers.ElapsedEventHandler(exportTimer_Elapsed);
                 exportTimer.Start();
 
