@@ -857,6 +857,8 @@ namespace OLMWizardforMac
                 }
                 catch
                 {
+                    // An archive that failed mid-walk must not tag the next path's folders.
+                    variables.olmdir = false;
                 }
             }
         }
